@@ -58,6 +58,7 @@ namespace Rhythm.Framework.Instrumentation.WSMetering
 					StreamReader stripedSoapInput = new StreamReader(m_strmOldStream);
 					string input = stripedSoapInput.ReadToEnd();
 					wse.Message = input;
+					m_strmOldStream.Position = 0;
 					break;
 				case SoapMessageStage.AfterDeserialize:
 					break;
