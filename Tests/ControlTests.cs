@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -7,9 +8,22 @@ using System.Web.UI;
 using OWCServerControls;
 using Rhythm.Framework.Instrumentation.WebParts;
 using Xunit;
+using Xunit.Abstractions;
+
+// Under Mono, rendering a web control hands the test domain's configuration to System.Web, which
+// does not read Tests.dll.config, so the control tests run after those that read App.config.
+[assembly: TestCollectionOrderer( "Tests.ControlTestsLastOrderer", "Tests" )]
 
 namespace Tests
 {
+	public class ControlTestsLastOrderer : ITestCollectionOrderer
+	{
+		public IEnumerable<ITestCollection> OrderTestCollections( IEnumerable<ITestCollection> testCollections )
+		{
+			return testCollections.OrderBy( collection => collection.DisplayName.EndsWith( ".ControlTests" ) );
+		}
+	}
+
 	[WebPartInstrumentationSettings( "Orders" )]
 	public class OrdersWebPart : InstrumentedWebPartBase
 	{
