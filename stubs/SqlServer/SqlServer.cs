@@ -148,9 +148,9 @@ namespace SqlServerStandIn
 			int nameLength = BitConverter.ToUInt16( message, position );
 			position += 2 + ( nameLength == 0xFFFF ? 2 : nameLength * 2 ) + 2;
 
-			List<object> values = new List<object>();
+			string statement = null;
 			List<SqliteParameter> parameters = new List<SqliteParameter>();
-			while( position < message.Length )
+			for( int index = 0; position < message.Length; index++ )
 			{
 				string name = Encoding.Unicode.GetString( message, position + 1, message[position] * 2 );
 				position += 1 + message[position] * 2 + 1;
@@ -165,11 +165,12 @@ namespace SqlServerStandIn
 					value = Encoding.Unicode.GetString( message, position, length );
 					position += length;
 				}
-				if( values.Count >= 2 )
+				if( index == 0 )
+					statement = (string)value;
+				else if( index >= 2 )
 					parameters.Add( new SqliteParameter( name, value ) );
-				values.Add( value );
 			}
-			Execute( writer, (string)values[0], parameters );
+			Execute( writer, statement, parameters );
 		}
 
 		private static void Execute( BinaryWriter writer, string statement, List<SqliteParameter> parameters )
