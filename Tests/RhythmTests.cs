@@ -1,6 +1,8 @@
 using System;
 using System.IO;
 using System.Runtime.Remoting.Messaging;
+using System.Runtime.Serialization;
+using System.Runtime.Serialization.Formatters.Binary;
 using System.Xml;
 using Microsoft.ApplicationBlocks.Logging.WseCustomFilters.RequestTracingFilter;
 using Microsoft.EnterpriseInstrumentation.RequestTracing;
@@ -29,6 +31,18 @@ namespace Tests
 	public class Order : SerializeableDataClassBase
 	{
 		public string Product = "Chai";
+	}
+
+	[Serializable]
+	public class DeserializedProbe
+	{
+		public static bool Built;
+
+		[OnDeserialized]
+		private void OnDeserialized( StreamingContext context )
+		{
+			Built = true;
+		}
 	}
 
 	public class RhythmTests
@@ -126,6 +140,19 @@ namespace Tests
 
 			Assert.Contains( "[Application] ExternalErrorMessageEvent Message=", output );
 			Assert.Null( CallContext.GetData( FilterConstants.CallContextSlotName ) );
+		}
+
+		[Fact]
+		public void RequestTraceHeaderBuildsNoTypeButRequestContext()
+		{
+			MemoryStream probe = new MemoryStream();
+			new BinaryFormatter().Serialize( probe, new DeserializedProbe() );
+			SoapEnvelope envelope = CreateEnvelope( "<soap:Header><RequestTraceHeader xmlns='" + FilterConstants.EifNamespace + "'><RequestContext>" + Convert.ToBase64String( probe.ToArray() ) + "</RequestContext></RequestTraceHeader></soap:Header>" );
+
+			string output = CaptureConsole( () => new InputFilter().ProcessMessage( envelope ) );
+
+			Assert.False( DeserializedProbe.Built );
+			Assert.Contains( "[Application] ExternalErrorMessageEvent Message=", output );
 		}
 
 		[Fact]

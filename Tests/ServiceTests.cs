@@ -1,6 +1,7 @@
 using System.Diagnostics;
 using System.Net;
 using System.Text;
+using System.Text.RegularExpressions;
 using System.Threading;
 using Xunit;
 
@@ -38,6 +39,7 @@ namespace Tests
 				Assert.Contains( "<CompanyName>Chop-suey Chinese</CompanyName>", answer );
 				string metered = "[Web Services Metering] Information Web Service Metering: " + string.Format( Envelope, "GetCustomerByID", "<CustomerID>CHOPS</CustomerID>" );
 				Assert.True( SpinWait.SpinUntil( () => { lock( output ) return output.ToString().Contains( metered ); }, 10000 ), output.ToString() );
+				lock( output ) Assert.Equal( 2, Regex.Matches( output.ToString(), Regex.Escape( "[Web Services Metering]" ) ).Count );
 			}
 			finally
 			{

@@ -59,13 +59,13 @@ namespace Rhythm.Framework.Instrumentation.WSMetering
 					string input = stripedSoapInput.ReadToEnd();
 					wse.Message = input;
 					m_strmOldStream.Position = 0;
+					Logger.Write(wse);
 					break;
 				case SoapMessageStage.AfterDeserialize:
 					break;
 				default:
 					throw new Exception("invalid stage");
 			}
-			Logger.Write(wse);
 		}
 
 

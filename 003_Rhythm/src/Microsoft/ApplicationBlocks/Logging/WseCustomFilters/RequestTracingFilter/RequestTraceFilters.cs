@@ -89,6 +89,7 @@ namespace Microsoft.ApplicationBlocks.Logging.WseCustomFilters.RequestTracingFil
 					memoryStream.Position = 0;
 
 					BinaryFormatter formatter = new BinaryFormatter();
+					formatter.Binder = new RequestContextBinder();
 					iReqCtx = formatter.Deserialize(memoryStream) as RequestContext;
 					
 					memoryStream.Close();
@@ -121,6 +122,20 @@ namespace Microsoft.ApplicationBlocks.Logging.WseCustomFilters.RequestTracingFil
 			}
 			
 			return iReqCtx;
+		}
+
+		/// <summary>
+		/// Lets the formatter build a RequestContext and no other type.
+		/// </summary>
+		private sealed class RequestContextBinder : SerializationBinder
+		{
+			public override Type BindToType( string assemblyName, string typeName )
+			{
+				if ( typeName != typeof(RequestContext).FullName )
+					throw new SerializationException( "A request trace header may only hold a RequestContext, not " + typeName );
+
+				return typeof(RequestContext);
+			}
 		}
 		#endregion
 	}
