@@ -72,6 +72,11 @@ namespace Tests
 			return envelope;
 		}
 
+		private static SoapEnvelope CreateTraceHeaderEnvelope( string requestContext )
+		{
+			return CreateEnvelope( "<soap:Header><RequestTraceHeader xmlns='" + FilterConstants.EifNamespace + "'><RequestContext>" + requestContext + "</RequestContext></RequestTraceHeader></soap:Header>" );
+		}
+
 		[Fact]
 		public void TracedCallPrintsArgumentsAndRaisesReturnEventWithOutParameters()
 		{
@@ -134,7 +139,7 @@ namespace Tests
 		[Fact]
 		public void BadRequestContextIsPublishedAsErrorAndNotRestored()
 		{
-			SoapEnvelope envelope = CreateEnvelope( "<soap:Header><RequestTraceHeader xmlns='" + FilterConstants.EifNamespace + "'><RequestContext>not base64!</RequestContext></RequestTraceHeader></soap:Header>" );
+			SoapEnvelope envelope = CreateTraceHeaderEnvelope( "not base64!" );
 
 			string output = CaptureConsole( () => new InputFilter().ProcessMessage( envelope ) );
 
@@ -147,7 +152,7 @@ namespace Tests
 		{
 			MemoryStream probe = new MemoryStream();
 			new BinaryFormatter().Serialize( probe, new DeserializedProbe() );
-			SoapEnvelope envelope = CreateEnvelope( "<soap:Header><RequestTraceHeader xmlns='" + FilterConstants.EifNamespace + "'><RequestContext>" + Convert.ToBase64String( probe.ToArray() ) + "</RequestContext></RequestTraceHeader></soap:Header>" );
+			SoapEnvelope envelope = CreateTraceHeaderEnvelope( Convert.ToBase64String( probe.ToArray() ) );
 
 			string output = CaptureConsole( () => new InputFilter().ProcessMessage( envelope ) );
 
