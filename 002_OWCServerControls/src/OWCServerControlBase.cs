@@ -32,16 +32,16 @@ namespace OWCServerControls
 		/// or omit the property wrongly.
 		/// </summary>
 		private const OfficeVersionEnum Default_TargetOfficeVersion = OfficeVersionEnum.Office2003;
-		private OfficeVersionEnum _TargetOfficeVersion = OfficeVersionEnum.Office2003;
+		private OfficeVersionEnum _TargetOfficeVersion = Default_TargetOfficeVersion;
 
 		private const bool Default_AllowFiltering = true;
-		private bool _AllowFiltering = true;
+		private bool _AllowFiltering = Default_AllowFiltering;
 
 		private const bool Default_AllowPropertyToolbox = true;
-		private bool _AllowPropertyToolbox = true;
+		private bool _AllowPropertyToolbox = Default_AllowPropertyToolbox;
 
 		private const bool Default_DisplayToolbar = true;
-		private bool _DisplayToolbar = true;
+		private bool _DisplayToolbar = Default_DisplayToolbar;
 
 		#endregion Private Member Variables
 
@@ -53,7 +53,7 @@ namespace OWCServerControls
 		[
 		Bindable(false),
 		Category("OWC Properties"),
-		DefaultValue(OfficeVersionEnum.Office2003)
+		DefaultValue(Default_TargetOfficeVersion)
 		]
 		public OfficeVersionEnum TargetOfficeVersion
 		{
@@ -74,7 +74,7 @@ namespace OWCServerControls
 		[
 		Bindable(false),
 		Category("OWC Properties"),
-		DefaultValue(true),
+		DefaultValue(Default_AllowFiltering),
 		Description("Determines whether a field an be added to or removed from the filter area of a PivotTable list, and whether the AutoFilter command on the toolbar is enabled.")
 		]
 		public bool AllowFiltering
@@ -96,7 +96,7 @@ namespace OWCServerControls
 		[
 		Bindable(false),
 		Category("OWC Properties"),
-		DefaultValue(true),
+		DefaultValue(Default_AllowPropertyToolbox),
 		Description("Determines whether the user can display the Commands and Options dialog box at run time. Setting the AllowPropertyToolbox property to False disables the Commands and Options button on the toolbar.")
 		]
 		public bool AllowPropertyToolbox
@@ -118,7 +118,7 @@ namespace OWCServerControls
 		[
 		Bindable(false),
 		Category("OWC Properties"),
-		DefaultValue(true),
+		DefaultValue(Default_DisplayToolbar),
 		Description("True if the toolbar on the specified spreadsheet, chartspace, or PivotTable list is displayed.")
 		]
 		public bool DisplayToolbar

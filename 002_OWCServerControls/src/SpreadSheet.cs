@@ -27,7 +27,7 @@ namespace OWCServerControls
 		#endregion Class Constants
 
 		#region Private Member Variables
-		private bool _EnableResize = false;
+		private bool _EnableResize = Default_EnableResize;
 		#endregion Private Member Variables
 
 		#region Public Properties
@@ -38,7 +38,7 @@ namespace OWCServerControls
 		[
 		Category("OWC Properties"),
 		Bindable(false),
-		DefaultValue(false),
+		DefaultValue(Default_EnableResize),
 		Description("")
 		]
 		public bool EnableResize
