@@ -36,9 +36,7 @@ public class SqlClientUtil
 		{
 			// The value is read from the config file on every access. If the key is missing, this
 			// returns null and the SqlHelper calls fail when they try to connect.
-			string strNorthwindConnectionString = ConfigurationSettings.AppSettings[ "NorthwindConnectionString" ];
-
-			return strNorthwindConnectionString;
+			return ConfigurationSettings.AppSettings[ "NorthwindConnectionString" ];
 		}
 	}
 }

@@ -27,9 +27,7 @@ namespace Northwind.DataAccess.Gateways
 		/// <returns></returns>
 		public SqlDataReader GetAllCustomers()
 		{
-			SqlDataReader sqldrCustomers = SqlHelper.ExecuteReader( SqlClientUtil.NorthwindConnectionString, CommandType.Text, "SELECT CustomerID, CompanyName, ContactName, ContactTitle, Address, City, Region, PostalCode, Country, Phone, Fax FROM Customers;" );
-
-			return sqldrCustomers;
+			return SqlHelper.ExecuteReader( SqlClientUtil.NorthwindConnectionString, CommandType.Text, "SELECT CustomerID, CompanyName, ContactName, ContactTitle, Address, City, Region, PostalCode, Country, Phone, Fax FROM Customers;" );
 		}
 	
 		/// <summary>
@@ -40,10 +38,8 @@ namespace Northwind.DataAccess.Gateways
 		{
 			string strSQL = "SELECT CustomerID, CompanyName, ContactName, ContactTitle, Address, City, Region, PostalCode, Country, Phone, Fax FROM Customers WHERE CustomerID = @CustomerID;";
 
-			SqlDataReader sqldrCustomers = SqlHelper.ExecuteReader( SqlClientUtil.NorthwindConnectionString, CommandType.Text, strSQL,
+			return SqlHelper.ExecuteReader( SqlClientUtil.NorthwindConnectionString, CommandType.Text, strSQL,
 				CreateParameter( "@CustomerID", CustomerID ) );
-
-			return sqldrCustomers;
 		}
 		
 		public void InsertCustomer( Northwind.DataAccess.DTO.Customer dtoCustomer )

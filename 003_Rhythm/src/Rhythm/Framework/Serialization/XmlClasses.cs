@@ -23,8 +23,7 @@ namespace Rhythm.Framework.Serialization
 			stXml.Flush();
 			stXml.Position =0;
 			StreamReader reader = new StreamReader(stXml);
-			string strXml = reader.ReadToEnd();
-			return strXml;
+			return reader.ReadToEnd();
 		}
 
 		public XmlDocument GetXmlDocument()

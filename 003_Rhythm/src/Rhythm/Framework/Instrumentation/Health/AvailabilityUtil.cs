@@ -55,8 +55,7 @@ namespace Rhythm.Framework.Instrumentation.Health
 		public static string GetAppAvailabilityXML(Assembly objCallingAssembly)
 		{
 			AppAvailability res = GetAppAvailabilityInfo(objCallingAssembly);
-			string strXml = XmlSerializerUtil.GetXml(res);
-			return strXml;
+			return XmlSerializerUtil.GetXml(res);
 		}
 
 		public static AppAvailability GetAppAvailabilityInfo(Assembly objCallingAssembly)

@@ -89,8 +89,7 @@ public class TraceAspect: IMessageSink {
                 // will occur for all executable that use the DLL.
 				ev.SoftwareElement = "";
 
-				EventSource eifEventSource = EventSource.Application;
-				eifEventSource.Raise(ev);
+				EventSource.Application.Raise(ev);
 			}
 		}
 	}

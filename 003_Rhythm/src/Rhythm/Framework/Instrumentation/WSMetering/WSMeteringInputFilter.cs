@@ -24,10 +24,9 @@ namespace Rhythm.Framework.Instrumentation.WSMetering
 			stXml.Flush();
 			stXml.Position =0;
 			StreamReader reader = new StreamReader(stXml);
-			string xmlAsString = reader.ReadToEnd();
 			Rhythm.Framework.Instrumentation.LogEntries.WSMeteringLogEntry wme = 
 							   new Rhythm.Framework.Instrumentation.LogEntries.WSMeteringLogEntry();
-			wme.SOAPMessage = xmlAsString;
+			wme.SOAPMessage = reader.ReadToEnd();
 
 			Logger.Write(wme);
 		}

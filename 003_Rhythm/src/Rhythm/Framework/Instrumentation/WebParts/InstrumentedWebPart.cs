@@ -36,8 +36,7 @@ namespace Rhythm.Framework.Instrumentation.WebParts
 			{
 				if (this._EventSource==null)
 				{
-					Type objType = this.GetType();
-					System.Object[] attributes = objType.GetCustomAttributes(typeof(WebPartInstrumentationSettingsAttribute), false);
+					System.Object[] attributes = this.GetType().GetCustomAttributes(typeof(WebPartInstrumentationSettingsAttribute), false);
 					_EventSourceName = DEFAULT_EVENTSOURCE_NAME;
 					if (attributes.Length > 0)
 					{
@@ -58,48 +57,39 @@ namespace Rhythm.Framework.Instrumentation.WebParts
 
 		protected override void OnDataBinding(EventArgs e)
 		{
-			TraceMessageEvent ev = CreateTraceMessageEvent("OnDataBinding");
-			EventSource.Raise(ev);
+			EventSource.Raise(CreateTraceMessageEvent("OnDataBinding"));
 			base.OnDataBinding (e);
 		}
 
 		protected override void OnInit(EventArgs e)
 		{
-			TraceMessageEvent ev = CreateTraceMessageEvent("OnInit");
-			EventSource.Raise(ev);
+			EventSource.Raise(CreateTraceMessageEvent("OnInit"));
 			base.OnInit (e);
 		}
 
 		protected override void OnLoad(EventArgs e)
 		{
-			TraceMessageEvent ev = CreateTraceMessageEvent("OnLoad");
-			EventSource.Raise(ev);
+			EventSource.Raise(CreateTraceMessageEvent("OnLoad"));
 			base.OnLoad (e);
 		}
 
 		protected override void OnPreRender(EventArgs e)
 		{
-			TraceMessageEvent ev = CreateTraceMessageEvent("OnPreRender");
-			EventSource.Raise(ev);
+			EventSource.Raise(CreateTraceMessageEvent("OnPreRender"));
 			base.OnPreRender (e);
 		}
 
 		protected override void OnUnload(EventArgs e)
 		{
-			TraceMessageEvent ev = CreateTraceMessageEvent("OnUnload");
-			EventSource.Raise(ev);
+			EventSource.Raise(CreateTraceMessageEvent("OnUnload"));
 			base.OnUnload (e);
 		}
 
 		private TraceMessageEvent CreateTraceMessageEvent(string strMethodName)
 		{
-			Type objType = this.GetType();
-			string strWebPartClassName = objType.FullName;
-
 			// Create the trace message event instance
 			TraceMessageEvent evTrace = new TraceMessageEvent();
-			string strMessage = strWebPartClassName+"."+strMethodName+"()";
-			evTrace.Message = strMessage;
+			evTrace.Message = this.GetType().FullName+"."+strMethodName+"()";
 
 			// opt-out of publishing
 			evTrace.EventPublishLogLevel = LogLevel.Info;

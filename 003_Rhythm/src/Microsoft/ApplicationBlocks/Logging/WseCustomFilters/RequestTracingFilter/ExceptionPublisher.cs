@@ -28,8 +28,7 @@ namespace Microsoft.ApplicationBlocks.Logging.WseCustomFilters.RequestTracingFil
 			// Create the external error message instance
 			ExternalErrorMessageEvent ev = new ExternalErrorMessageEvent();
 			ev.Message = exception.Message;
-			EventSource eifEventSource = EventSource.Application;
-			eifEventSource.Raise(ev);
+			EventSource.Application.Raise(ev);
 		}
 	}
 }
