@@ -46,7 +46,7 @@ namespace Rhythm.Framework.Instrumentation.WSMetering
 
 		public override void ProcessMessage(SoapMessage message)
 		{
-			Rhythm.Framework.Instrumentation.LogEntries.WSMeteringLogEntry wse = 
+			Rhythm.Framework.Instrumentation.LogEntries.WSMeteringLogEntry wme = 
 				new Rhythm.Framework.Instrumentation.LogEntries.WSMeteringLogEntry();
 			switch (message.Stage)
 			{
@@ -55,11 +55,10 @@ namespace Rhythm.Framework.Instrumentation.WSMetering
 				case SoapMessageStage.AfterSerialize:
 					break;
 				case SoapMessageStage.BeforeDeserialize:
-					StreamReader stripedSoapInput = new StreamReader(m_strmOldStream);
-					string input = stripedSoapInput.ReadToEnd();
-					wse.Message = input;
+					StreamReader reader = new StreamReader(m_strmOldStream);
+					wme.Message = reader.ReadToEnd();
 					m_strmOldStream.Position = 0;
-					Logger.Write(wse);
+					Logger.Write(wme);
 					break;
 				case SoapMessageStage.AfterDeserialize:
 					break;

@@ -50,16 +50,14 @@ namespace Microsoft.ApplicationBlocks.Logging.WseCustomFilters.RequestTracingFil
 						{
 							if( messageElement.LocalName == FilterConstants.RequestContext )
 							{
-								string iReq = messageElement.InnerText;
+								RequestContext requestContext = DeserializeRequestContext( messageElement.InnerText );
 
-								RequestContext iReqCtx = DeserializeRequestContext( iReq );
-
-								if ( null == iReqCtx )
+								if ( null == requestContext )
 									continue;
 
 								// Set the RequestContext into the CallContext.  This instance will be available on this
 								// thread only (where the web service is being invoked).
-								CallContext.SetData( FilterConstants.CallContextSlotName, iReqCtx );
+								CallContext.SetData( FilterConstants.CallContextSlotName, requestContext );
 
 								matchFound = true;
 								break;
@@ -77,7 +75,7 @@ namespace Microsoft.ApplicationBlocks.Logging.WseCustomFilters.RequestTracingFil
 			if (null==base64Context) 
 				return null;
 
-			RequestContext iReqCtx=null;
+			RequestContext requestContext=null;
 			bool completed=false;
 			try
 			{
@@ -90,7 +88,7 @@ namespace Microsoft.ApplicationBlocks.Logging.WseCustomFilters.RequestTracingFil
 
 					BinaryFormatter formatter = new BinaryFormatter();
 					formatter.Binder = new RequestContextBinder();
-					iReqCtx = formatter.Deserialize(memoryStream) as RequestContext;
+					requestContext = formatter.Deserialize(memoryStream) as RequestContext;
 					
 					memoryStream.Close();
 				}
@@ -118,10 +116,10 @@ namespace Microsoft.ApplicationBlocks.Logging.WseCustomFilters.RequestTracingFil
 			finally
 			{
 				if (!completed)
-					iReqCtx=null;
+					requestContext=null;
 			}
 			
-			return iReqCtx;
+			return requestContext;
 		}
 
 		/// <summary>
